@@ -1,0 +1,5 @@
+#!/bin/bash
+# Setup, as root: what the programs need from Debian.
+set -e
+apt-get update
+DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete
