@@ -12,7 +12,7 @@ public class IxtaViaTests
     [InlineData("-from 5 -to 3", "Invalid page range.")]
     public void RefusesBadOptions(string args, string message)
     {
-        var (code, output) = Mono.Run("ixtaVia.exe", args);
+        var (code, output) = Mono.Run("mono bin/ixtaVia.exe " + args);
         Assert.Equal(message, output.Trim());
         Assert.Equal(1, code);
     }

@@ -88,7 +88,7 @@ namespace RunOnce
 			}
 			catch (Exception)
 			{
-				strError += "Impossibile trovare la cartella \"Javascripts\" di Adobe Reader.";
+				strError += "\r\nImpossibile trovare la cartella \"Javascripts\" di Adobe Reader.";
 				ProjectData.ClearProjectError();
 			}
 			if (strError != "")
