@@ -58,10 +58,9 @@ internal static class Main
                         }
 
                         strFilePDF = arguments[i + 1];
-                        // The timestamp keeps temporary copies of the same input from colliding;
-                        // "hh" is a 12-hour clock, so runs twelve hours apart can produce the same
-                        // name. The name is also what the window-title loop later searches for.
-                        strTmpFile = Path.GetFileNameWithoutExtension(strFilePDF) + "_TMP_" + Strings.Format((object)DateAndTime.Now, "yyyyMMddhhmmss");
+                        // The timestamp keeps temporary copies of the same input from colliding.
+                        // The name is also what the window-title loop later searches for.
+                        strTmpFile = Path.GetFileNameWithoutExtension(strFilePDF) + "_TMP_" + Strings.Format((object)DateAndTime.Now, "yyyyMMddHHmmss");
                         i = i + 1;
                         break;
                     
