@@ -10,6 +10,7 @@ using System.Threading;
 using iTextSharp.text.pdf;
 using Jint;
 using Jint.Native;
+using Jint.Native.Object;
 
 internal static class Reader
 {
@@ -27,7 +28,7 @@ internal static class Reader
             + "function getPrintParams() { return { constants: { interactionLevel: { automatic: 0, full: 1, silent: 2 },"
             + " flagValues: { suppressCenter: 1, suppressRotate: 2, setPageSize: 4 }, handling: { none: 0, fit: 1, shrink: 2 } },"
             + " interactive: 1, printerName: '', NumCopies: 1, firstPage: 0, lastPage: " + (document.NumberOfPages - 1) + ", flags: 0 }; }");
-        engine.SetValue("print", new Action<JsValue>(pp => Print(file, pp)));
+        engine.SetValue("print", new Action<JsValue>(pp => Print(file, pp.AsObject())));
         engine.SetValue("closeDoc", new Action(() => File.WriteAllText(TitleFile, "Adobe Reader")));
         foreach (var script in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Javascripts"), "*.js"))
         {
@@ -38,11 +39,11 @@ internal static class Reader
     }
 
     // Pages firstPage to lastPage (zero-based), NumCopies copies, on printerName or the default printer.
-    private static void Print(string file, JsValue pp)
+    private static void Print(string file, ObjectInstance pp)
     {
-        var printer = pp.AsObject().Get("printerName").ToString();
-        var pages = (pp.AsObject().Get("firstPage").AsNumber() + 1) + "-" + (pp.AsObject().Get("lastPage").AsNumber() + 1);
-        var options = (printer == "" ? "" : "-d \"" + printer + "\" ") + "-n " + pp.AsObject().Get("NumCopies") + " -P " + pages;
+        var printer = pp.Get("printerName").ToString();
+        var pages = (pp.Get("firstPage").AsNumber() + 1) + "-" + (pp.Get("lastPage").AsNumber() + 1);
+        var options = (printer == "" ? "" : "-d \"" + printer + "\" ") + "-n " + pp.Get("NumCopies") + " -P " + pages;
         Process.Start("lp", options + " \"" + file + "\"").WaitForExit();
     }
 }
