@@ -16,9 +16,9 @@ static class Mono
         info.Environment["MONO_IOMAP"] = "all";
         foreach (var (name, value) in env) info.Environment[name] = value;
         using var proc = Process.Start(info)!;
-        var output = proc.StandardOutput.ReadToEnd();
+        var output = proc.StandardOutput.ReadToEndAsync();
         Assert.True(proc.WaitForExit(120000), command + " did not end");
-        return (proc.ExitCode, output);
+        return (proc.ExitCode, output.Result);
     }
 
     // A registry of its own, filled by the installers' stand-in unless bare.

@@ -29,6 +29,16 @@ public class PrintTests
         Assert.Equal("7", printed);
     }
 
+    [Fact]
+    public void PrintsWithScalingGivenInAnyCase()
+    {
+        var (code, jobs, _, left) = Print("-scaling Shrink");
+
+        Assert.Equal(0, code);
+        Assert.Equal(1, jobs);
+        Assert.Empty(left);
+    }
+
     // Exit code, print jobs sent, pages of the last job, and the PDFs left in the temp folder.
     static (int, int, string, string[]) Print(string options)
     {

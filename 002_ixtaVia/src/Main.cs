@@ -100,7 +100,7 @@ internal static class Main
                     case "-scaling":
                         strScaling = arguments[i + 1];
                         // Only these three values are accepted because the text is appended
-                        // verbatim as pp.constants.handling.<value> in the print script.
+                        // in lower case as pp.constants.handling.<value> in the print script.
                         if (strScaling.ToLower() != "none" & strScaling.ToLower() != "fit" & strScaling.ToLower() != "shrink")
                         {
                             throw (new Exception(strScaling + ": Invalid argument."));
@@ -295,7 +295,7 @@ internal static class Main
         sbJavaScript.Append("pp.lastPage = " + Conversions.ToString(intToPage) + ";");
 
         // Scaling mode: none, fit, shrink
-        sbJavaScript.Append("pp.pageHandling = pp.constants.handling." + strScaling + ";");
+        sbJavaScript.Append("pp.pageHandling = pp.constants.handling." + strScaling.ToLower() + ";");
 
         // Auto Rotate
         if (blnAutoRotate == true)

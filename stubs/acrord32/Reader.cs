@@ -38,12 +38,14 @@ internal static class Reader
         Thread.Sleep(Timeout.Infinite);
     }
 
-    // Pages firstPage to lastPage (zero-based), NumCopies copies, on printerName or the default printer.
+    // Pages firstPage to lastPage (zero-based), NumCopies copies, scaled as pageHandling says, on
+    // printerName or the default printer. A pageHandling that is no handling constant throws.
     private static void Print(string file, ObjectInstance pp)
     {
         var printer = pp.Get("printerName").ToString();
         var pages = (pp.Get("firstPage").AsNumber() + 1) + "-" + (pp.Get("lastPage").AsNumber() + 1);
-        var options = (printer == "" ? "" : "-d \"" + printer + "\" ") + "-n " + pp.Get("NumCopies") + " -P " + pages;
+        var scaling = new[] { "none", "fit", "auto-fit" }[(int)pp.Get("pageHandling").AsNumber()];
+        var options = (printer == "" ? "" : "-d \"" + printer + "\" ") + "-n " + pp.Get("NumCopies") + " -P " + pages + " -o print-scaling=" + scaling;
         Process.Start("lp", options + " \"" + file + "\"").WaitForExit();
     }
 }
