@@ -30,8 +30,8 @@ internal static class Main
     private static string strPrinter;
     private static int intCopies = 1;
     private static string strScaling = "fit";
-    private static bool blnAutoRotate = true;
-    private static bool blnAutoCenter = true;
+    private static bool blnAutoRotate = false;
+    private static bool blnAutoCenter = false;
     private static bool blnLandscape = false;
     private static int intFromPage = 0;
     private static int intToPage = 0;
