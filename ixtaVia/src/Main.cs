@@ -60,7 +60,7 @@ internal static class Main
                         strFilePDF = arguments[i + 1];
                         // The timestamp keeps temporary copies of the same input from colliding.
                         // The name is also what the window-title loop later searches for.
-                        strTmpFile = Path.GetFileNameWithoutExtension(strFilePDF) + "_TMP_" + Strings.Format((object)DateAndTime.Now, "yyyyMMddHHmmss");
+                        strTmpFile = Path.GetFileNameWithoutExtension(strFilePDF) + "_TMP_" + Strings.Format(DateAndTime.Now, "yyyyMMddHHmmss");
                         i = i + 1;
                         break;
                     
@@ -87,7 +87,7 @@ internal static class Main
 
                     // Copies
                     case "-copies":
-                        if (Versioned.IsNumeric((object)arguments[i + 1]) == false)
+                        if (Versioned.IsNumeric(arguments[i + 1]) == false)
                         {
                             throw (new Exception(arguments[i + 1] + ": Invalid number."));
                         }
@@ -131,7 +131,7 @@ internal static class Main
 
                     // From Page
                     case "-from":
-                        if (Versioned.IsNumeric((object)arguments[i + 1]) == false)
+                        if (Versioned.IsNumeric(arguments[i + 1]) == false)
                         {
                             throw (new Exception(arguments[i + 1] + ": Invalid number."));
                         }
@@ -142,7 +142,7 @@ internal static class Main
 
                     // To Page
                     case "-to":
-                        if (Versioned.IsNumeric((object)arguments[i + 1]) == false)
+                        if (Versioned.IsNumeric(arguments[i + 1]) == false)
                         {
                             throw (new Exception(arguments[i + 1] + ": Invalid number."));
                         }
@@ -156,7 +156,7 @@ internal static class Main
                         break;
 
                     case "-qsize":
-                        if (Versioned.IsNumeric((object)arguments[i + 1]) == false)
+                        if (Versioned.IsNumeric(arguments[i + 1]) == false)
                         {
                             throw (new Exception(arguments[i + 1] + ": Invalid number."));
                         }
@@ -177,9 +177,8 @@ internal static class Main
         }
         catch (Exception ex)
         {
-            ProjectData.SetProjectError((Exception)ex);
-            var ErrDescription = ex;
-            Console.WriteLine(ErrDescription.Message);
+            ProjectData.SetProjectError(ex);
+            Console.WriteLine(ex.Message);
             // Environment.Exit ends the process here, so the statement after it never runs.
             Environment.Exit(1);
             ProjectData.ClearProjectError();
@@ -188,19 +187,18 @@ internal static class Main
         var blnNewApp = true;
         // The named mutex serialises concurrent runs, so only one instance drives the reader at a
         // time; a later instance blocks until the current one releases it.
-        var notice = new System.Threading.Mutex(blnNewApp, "IxtaVia", out blnNewApp);
+        var mutex = new System.Threading.Mutex(blnNewApp, "IxtaVia", out blnNewApp);
         if (blnNewApp == false)
         {
             try
             {
-                notice.WaitOne(-1);
+                mutex.WaitOne(System.Threading.Timeout.Infinite);
             }
             catch (System.Threading.AbandonedMutexException ex)
             {
                 // An abandoned mutex still transfers ownership to this thread, so the run
                 // continues normally.
-                ProjectData.SetProjectError((Exception)ex);
-                var Ex = ex;
+                ProjectData.SetProjectError(ex);
                 ProjectData.ClearProjectError();
             }
         }
@@ -247,16 +245,15 @@ internal static class Main
         }
         catch (Exception ex)
         {
-            ProjectData.SetProjectError((Exception)ex);
-            var ErrDescription = ex;
-            Console.WriteLine(ErrDescription.Message);
+            ProjectData.SetProjectError(ex);
+            Console.WriteLine(ex.Message);
             Environment.Exit(1);
             ProjectData.ClearProjectError();
         }
 
         Resources.ResourceManager.ReleaseAllResources();
         System.Threading.Thread.Sleep(200);
-        notice.ReleaseMutex();
+        mutex.ReleaseMutex();
 		
     }
 
@@ -265,7 +262,7 @@ internal static class Main
         var pdfReader = new PdfReader(strFilePDF);
         var pdfStream = new FileStream(strTmpFolder + strTmpFile + ".pdf", FileMode.Create);
 
-        var pdfStamp = new PdfStamper(pdfReader, (Stream)pdfStream);
+        var pdfStamp = new PdfStamper(pdfReader, pdfStream);
 
         // Aku Print Function
         var sbJavaScript = new StringBuilder();
